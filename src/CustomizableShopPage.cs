@@ -374,6 +374,7 @@ public class CustomizableShopPage : WindowBasic, IBeginDragHandler, IDragHandler
         //Do beginning drag scroll page things
         switch (m_state)
         {
+            case ePageState.ePageIdle:
             case ePageState.ePageWait:
             {
                 m_state = ePageState.ePageOnDecideDrag;

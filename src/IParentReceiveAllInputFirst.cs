@@ -1,0 +1,6 @@
+using UnityEngine.EventSystems;
+
+public interface IParentReceiveAllInputFirst : IPointerDownHandler, IPointerUpHandler, IBeginDragHandler, IDragHandler, IEndDragHandler
+{
+    bool IsDragging();
+}

@@ -1,0 +1,8 @@
+public enum eCustomizableShopState
+{
+    eLocked,
+    eUnlocked,
+    eSelected,
+    eLockedForBundle,
+    eLockedForPrometheusBundle
+}

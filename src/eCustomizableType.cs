@@ -1,0 +1,5 @@
+public enum eCustomizableType
+{
+    eSkin = 0,
+    eTheme = 1
+}

@@ -1,0 +1,9 @@
+public enum ePageState
+{
+    ePageIdle,
+    ePageWait,
+    ePageOnDecideDrag,
+    ePageRubberUp,
+    ePageRubberDown,
+    eStoppedScroll
+}
