@@ -54,16 +54,19 @@ public class Game
                 break;
             case "drag":
                 // Each DY is one frame's move; the finger lifts still moving by the last one.
+                var moves = numbers[1..];
+                float fLift = moves[^1];
                 Host.Press(m_shown[(int)numbers[0]]);
-                foreach(var fDY in numbers.Skip(1))
+                foreach(var fDY in moves)
                 {
                     Host.Move(fDY);
                 }
-                Host.Release(numbers[^1]);
+                Host.Release(fLift);
                 break;
             case "hold":
+                float fSeconds = numbers[1];
                 Host.Press(m_shown[(int)numbers[0]]);
-                Host.Wait(numbers[1]);
+                Host.Wait(fSeconds);
                 Host.Release();
                 break;
             case "wait":
