@@ -88,7 +88,6 @@ namespace UnityEngine
             }
             gameObject.m_bDestroyed = true;
             gameObject.transform.SetParent(null);
-            GameObject.s_roots.Remove(gameObject);
         }
     }
 
@@ -384,6 +383,8 @@ namespace UnityEngine
             routine.m_fWait = (routine.m_routine.Current as WaitForSeconds)?.m_fSeconds ?? 0;
         }
 
+        private static IEnumerable<GameObject> Active() => GameObject.s_roots.ToArray().SelectMany(Active);
+
         private static IEnumerable<GameObject> Active(GameObject gameObject)
         {
             return gameObject.activeInHierarchy ? new[] { gameObject }.Concat(gameObject.transform.m_children.ToArray().SelectMany(c => Active(c.gameObject))) : new GameObject[0];
@@ -395,7 +396,7 @@ namespace UnityEngine
         public static void Step(float fDeltaTime = 1 / 60f)
         {
             Time.deltaTime = fDeltaTime;
-            foreach(var behaviour in GameObject.s_roots.ToArray().SelectMany(Active).SelectMany(g => g.m_components.OfType<MonoBehaviour>()).ToArray())
+            foreach(var behaviour in Active().SelectMany(g => g.m_components.OfType<MonoBehaviour>()).ToArray())
             {
                 if(behaviour.gameObject.activeInHierarchy)
                 {
@@ -491,7 +492,7 @@ namespace UnityEngine
         public static string Dump(List<GameObject> shown)
         {
             shown.Clear();
-            shown.AddRange(GameObject.s_roots.ToArray().SelectMany(Active));
+            shown.AddRange(Active());
             return string.Concat(shown.Select((g, i) =>
             {
                 var position = g.transform.position;
