@@ -42,13 +42,13 @@ public class CustomizableShopPage : WindowBasic, IBeginDragHandler, IDragHandler
     /// <summary>
     /// The drag threshold is 1% of screen height, for example 19.2 on a 1920-pixel-tall screen.
     /// </summary>
-    private float m_fDragThreshold = 0.01f * Screen.height;
+    private float m_fDragThreshold;
 
     private bool m_bPointerDown;
     private float m_fPointerDownTime;
 
     private void Awake() {
-        
+        m_fDragThreshold = 0.01f * Screen.height;
     }
     private void Start() 
     {
@@ -188,9 +188,9 @@ public class CustomizableShopPage : WindowBasic, IBeginDragHandler, IDragHandler
             scrollRectTransform.sizeDelta = new Vector2(scrollRectTransform.sizeDelta.x, scrollRectTransform.sizeDelta.y - totalHeight);
         }
 
-        // The upper limit is the start position plus the overflow. For example, a start of 0 with
-        // overflow 400 gives 400.
-        m_fMaxScrollLenght = m_fMinScrollLenght - totalHeight;
+        // The upper limit is the start position plus the overflow, if any. For example, a start of 0
+        // with overflow 400 gives 400.
+        m_fMaxScrollLenght = m_fMinScrollLenght - Mathf.Min(totalHeight, 0);
     }
 
     private void OnDestroy()

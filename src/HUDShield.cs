@@ -91,6 +91,10 @@ public class HUDShield : MonoBehaviour
 
     private void OnDestroy() 
     {
+        if(m_showSequence != null)
+        {
+            m_showSequence.Kill(false);
+        }
         var gameplayInfo = Singleton<GameplayInfo>.Instance;
         // The singleton can be null when this is destroyed, and then there is nothing to
         // unregister from.

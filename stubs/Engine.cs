@@ -43,7 +43,7 @@ namespace UnityEngine
             map[source.transform] = copy.transform;
             foreach(var component in source.m_components.Skip(1))
             {
-                map[component] = copy.Attach((Component)Activator.CreateInstance(component.GetType()));
+                map[component] = copy.Attach(component.GetType());
             }
             foreach(var child in source.transform.m_children)
             {
@@ -102,7 +102,7 @@ namespace UnityEngine
         {
             this.name = name;
             s_roots.Add(this);
-            Attach(new RectTransform());
+            Attach(typeof(RectTransform));
         }
 
         public Transform transform => (Transform)m_components[0];
@@ -110,8 +110,22 @@ namespace UnityEngine
         public bool activeSelf => m_bActive;
         public bool activeInHierarchy => m_bActive && !m_bDestroyed && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
-        internal Component Attach(Component component)
+        /// <summary>
+        /// Constructs a component here. As in the engine, a constructor or field initializer may not read
+        /// Screen.height.
+        /// </summary>
+        internal Component Attach(Type type)
         {
+            Screen.s_bConstructing = true;
+            Component component;
+            try
+            {
+                component = (Component)Activator.CreateInstance(type);
+            }
+            finally
+            {
+                Screen.s_bConstructing = false;
+            }
             component.m_gameObject = this;
             m_components.Add(component);
             return component;
@@ -125,7 +139,7 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component
         {
-            var component = (T)Attach(Activator.CreateInstance<T>());
+            var component = (T)Attach(typeof(T));
             Host.Awaken(this);
             return component;
         }
@@ -264,6 +278,7 @@ namespace UnityEngine
     {
         public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static float Abs(float f) => Math.Abs(f);
+        public static float Min(float a, float b) => Math.Min(a, b);
         public static float Sign(float f) => f >= 0 ? 1 : -1;
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Math.Clamp(t, 0, 1);
@@ -285,8 +300,15 @@ namespace UnityEngine
 
     public static class Screen
     {
+        internal static bool s_bConstructing;
+        private static int s_nHeight = 1920;
         public static int width = 1080;
-        public static int height = 1920;
+
+        public static int height
+        {
+            get => s_bConstructing ? throw new InvalidOperationException("get_height is not allowed to be called from a MonoBehaviour constructor (or instance field initializer), call it in Awake or Start instead.") : s_nHeight;
+            set => s_nHeight = value;
+        }
     }
 
     public static class Time

@@ -122,6 +122,14 @@ public class GameTests
         m_game.Run("wait 1");
         Assert.Equal(fHeld, ListY);
         Assert.True(fHeld > 700);
+
+        // A list that fits its viewport springs back to its start.
+        m_game.m_page.Hide();
+        ((RectTransform)m_game.m_pagePrefab.m_scrollableList.transform).sizeDelta = new Vector2(1080, 2400);
+        m_game.OpenPage();
+        Run("drag", Find("List"), "80 80");
+        m_game.Run("wait 1");
+        Assert.Equal(500, ListY);
     }
 
     [Fact]
