@@ -21,7 +21,7 @@ public class CustomizableShopPage : WindowBasic, IBeginDragHandler, IDragHandler
 
     public float m_fYOffset;
     public float m_fXOffset;
-    private int c_nElementsPerLine = 3;
+    private int m_nElementsPerLine = 3;
 
     UnityEngine.Events.UnityAction m_onBackPressed;
 
@@ -81,7 +81,7 @@ public class CustomizableShopPage : WindowBasic, IBeginDragHandler, IDragHandler
         // Columns = floor(maxWidth / (width + 2 * xOffset) + 0.1). The +0.1 absorbs a width just
         // short of a whole column. For example, 1010 / 340 = 2.97, which becomes 3.07 and floors
         // to 3.
-        c_nElementsPerLine = Mathf.FloorToInt(WindowManager.StaticGetMaxWidth() / (fElementWidth + 2 * m_fXOffset) + 0.1f);
+        m_nElementsPerLine = Mathf.FloorToInt(WindowManager.StaticGetMaxWidth() / (fElementWidth + 2 * m_fXOffset) + 0.1f);
 
         int nItemsShowed = 0;
         CustomShopElement.s_page = this;
@@ -131,7 +131,7 @@ public class CustomizableShopPage : WindowBasic, IBeginDragHandler, IDragHandler
 
                 // fX is the column minus half the column count. With 3 columns this gives -1.5,
                 // -0.5 and 0.5.
-                float fX = (nItemsInLine % c_nElementsPerLine) - c_nElementsPerLine * 0.5f;
+                float fX = (nItemsInLine % m_nElementsPerLine) - m_nElementsPerLine * 0.5f;
 
                 var shopEl = Instantiate(m_shopElementsPrefab[i], m_scrollTranform);
                 shopEl.m_rectTransform.anchoredPosition = new Vector2(fX * fElementWidth + ((int)fX - 1) * m_fXOffset, fStartHeight);
@@ -165,7 +165,7 @@ public class CustomizableShopPage : WindowBasic, IBeginDragHandler, IDragHandler
                 m_elements.Add(shopEl);
 
                 // After each full row, the layout moves down one row height plus the gap.
-                if(nItemsInLine % c_nElementsPerLine == 0)
+                if(nItemsInLine % m_nElementsPerLine == 0)
                 {
                     fStartHeight -= fElementHeight + m_fYOffset;
                     totalHeight -= fElementHeight + m_fYOffset;
