@@ -139,27 +139,26 @@ public class CustomizableShopPage : WindowBasic, IBeginDragHandler, IDragHandler
                 // every state.
                 eCustomizableShopState eState = eCustomizableShopState.eLocked;
 
-                var elInfo = m_gameParams.m_customizableElements[j];
                 // Unlocked wins over any bundle reservation. VIP wins when both reservation flags
                 // are set.
-                if(playerSave.IsCustomizableElementUnlocked(elInfo.m_nID))
+                if(playerSave.IsCustomizableElementUnlocked(element.m_nID))
                 {
                     eState = eCustomizableShopState.eUnlocked;
-                    if(nSelectedID == elInfo.m_nID)
+                    if(nSelectedID == element.m_nID)
                     {
                         eState = eCustomizableShopState.eSelected;
                     }
                 }
-                else if(elInfo.m_bIsReservedForVIPBundle)
+                else if(element.m_bIsReservedForVIPBundle)
                 {
                     eState = eCustomizableShopState.eLockedForBundle;
                 }
-                else if(elInfo.m_bIsReservedForPrometheusBundle)
+                else if(element.m_bIsReservedForPrometheusBundle)
                 {
                     eState = eCustomizableShopState.eLockedForPrometheusBundle;
                 }
 
-                shopEl.Initialize(elInfo, playerSave.IsCustomizableElementUnlocked(elInfo.m_nID), m_shopColorScheme[(int)eState]);
+                shopEl.Initialize(element, playerSave.IsCustomizableElementUnlocked(element.m_nID), m_shopColorScheme[(int)eState]);
                 nItemsInLine ++;
 
                 m_elements.Add(shopEl);
