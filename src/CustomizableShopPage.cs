@@ -214,12 +214,12 @@ public class CustomizableShopPage : WindowBasic, IBeginDragHandler, IDragHandler
             // look and the Use action.
             if(el.m_bIsReservedForVIPBundle && save.IsCustomizableElementUnlocked(el.m_nID))
             {
-                var nScheme = eCustomizableShopState.eUnlocked;
+                var eScheme = eCustomizableShopState.eUnlocked;
                 if(currentSkinID == el.m_nID)
                 {
-                    nScheme = eCustomizableShopState.eSelected;
+                    eScheme = eCustomizableShopState.eSelected;
                 }
-                m_elements[i].OnChangeColorScheme(m_shopColorScheme[(int)nScheme]);
+                m_elements[i].OnChangeColorScheme(m_shopColorScheme[(int)eScheme]);
                 m_elements[i].ChangeFromBuyToUse();
             }
         }
@@ -343,11 +343,11 @@ public class CustomizableShopPage : WindowBasic, IBeginDragHandler, IDragHandler
                 }
                 else
                 {
-                    // Beyond a limit, SmoothDamp pulls the move toward the limit over 0.1 s. f is
-                    // local, so each event starts with fresh damping velocity.
-                    float f = m_fMoveY / m_fTimeDrag;
+                    // Beyond a limit, SmoothDamp pulls the move toward the limit over 0.1 s.
+                    // fCurrentVelocity is local, so each event starts with fresh damping velocity.
+                    float fCurrentVelocity = m_fMoveY / m_fTimeDrag;
                     m_scrollTranform.localPosition = new Vector2(m_scrollTranform.localPosition.x, Mathf.SmoothDamp(m_scrollTranform.localPosition.y+ dragOffset,
-                    m_scrollTranform.localPosition.y- GetYOffset(1), ref f, 0.1f));
+                    m_scrollTranform.localPosition.y- GetYOffset(1), ref fCurrentVelocity, 0.1f));
                 }
             }
             else
@@ -359,8 +359,8 @@ public class CustomizableShopPage : WindowBasic, IBeginDragHandler, IDragHandler
                 }
                 else
                 {
-                    float f = m_fMoveY / m_fTimeDrag;
-                    m_scrollTranform.localPosition = new Vector2(m_scrollTranform.localPosition.x, Mathf.SmoothDamp(m_scrollTranform.localPosition.y+ dragOffset, m_scrollTranform.localPosition.y- GetYOffset(-1), ref f, 0.1f));
+                    float fCurrentVelocity = m_fMoveY / m_fTimeDrag;
+                    m_scrollTranform.localPosition = new Vector2(m_scrollTranform.localPosition.x, Mathf.SmoothDamp(m_scrollTranform.localPosition.y+ dragOffset, m_scrollTranform.localPosition.y- GetYOffset(-1), ref fCurrentVelocity, 0.1f));
                 }
             }
         }
