@@ -44,8 +44,8 @@ public class CustomShopElement : ButtonOnPressCallParent
         // Non-theme icons take their sprite's native size, while themes keep the prefab's size.
         if(element.m_eType != eCustomizableType.eTheme)
         {
-            RectTransform t = m_objectIcon.GetComponent<RectTransform>();
-            t.sizeDelta = new Vector2(element.m_shopElementIcon.rect.size.x, element.m_shopElementIcon.rect.size.y);
+            RectTransform iconTransform = m_objectIcon.GetComponent<RectTransform>();
+            iconTransform.sizeDelta = new Vector2(element.m_shopElementIcon.rect.size.x, element.m_shopElementIcon.rect.size.y);
         }
 
         // Glow is optional in both prefab and data. When it is missing, the prefab's sprite stays.
